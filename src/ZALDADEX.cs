@@ -120,6 +120,8 @@ namespace ZALDADEX
             // The angle from vertical to the bottom-edge ray. Row 0 is the bottom of the image,
             // and each row adds d radians.
             e0 = Math.Atan((double)BottomLoc / (double)CamHeight);
+            // The last row always holds the -1 sentinel; it is YLocMax when no row is past 50000 mm.
+            YLocMax = ScreenHeight - 1;
             for (y = 0; y < ScreenHeight - 1; y++)
             {
                 _f0 = (double)hu * (Math.Tan((double)MinHAngle * 2.0 * Math.PI / 360.0) - Math.Tan((double)(MinHAngle - DegreeH) * 2.0 * Math.PI / 360.0));

@@ -100,6 +100,16 @@ namespace ZALDADEX.Tests
         }
 
         [Fact]
+        public void FindBorder_WholeViewNearerThanMaxAfterFartherView()
+        {
+            Camera(1000, 20, 60, 40);
+            Camera(1000, 45, 60, 40);
+
+            Assert.Equal(241, ZALDADEX.FindBorder(1.0));
+            Assert.Equal(475, ZALDADEX.FindBorder(2.1));
+        }
+
+        [Fact]
         public void FindBorderX_ColumnOfLateralLine()
         {
             Camera(1000, 20, 60, 40);
