@@ -168,8 +168,10 @@ namespace ZALDADEX
                     // table.
                     CalcX1 = ScreenWidth + x + NParLine + WideOffset;
                     if (CalcX1 >= ScreenWidth * 2) CalcX1 = (ScreenWidth * 2 - 1);
+                    if (CalcX1 < 0) CalcX1 = 0;
                     CalcX2 = ScreenWidth - x + NParLine + WideOffset - 1;
                     if (CalcX2 < 0) CalcX2 = 0;
+                    if (CalcX2 >= ScreenWidth * 2) CalcX2 = (ScreenWidth * 2 - 1);
 
                     // Near 90 degrees tan grows without bound, so a fixed 400000 is used.
                     if (Math.Abs(AngleH * x) > 88.0)

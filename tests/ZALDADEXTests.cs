@@ -31,6 +31,20 @@ namespace ZALDADEX.Tests
             for (int y = 1; y < ZALDADEX.ScreenHeight - 1; y++)
                 Assert.True(ZALDADEX.YLocation[y] >= ZALDADEX.YLocation[y - 1]);
             Assert.Equal(-1, ZALDADEX.YLocation[ZALDADEX.ScreenHeight - 1]);
+
+            // A centre drift that carries the upper rows past either edge of the table.
+            try
+            {
+                foreach (int wideCenter in new[] { 500, -500 })
+                {
+                    ZALDADEX.WideCenter = wideCenter;
+                    Assert.Null(Record.Exception(() => Camera(1000, 45, 60, 40)));
+                }
+            }
+            finally
+            {
+                ZALDADEX.WideCenter = 0;
+            }
         }
 
         [Fact]
