@@ -6,8 +6,9 @@ namespace ZALDADEX.Tests
 {
     public class ZALDADEXTests
     {
-        // Sets every camera field, then runs the library's own set-up in the order a caller does.
-        private static void Camera(int camHeight, double sAngle, double wAngle, double hAngle, double tilt = 0, float distortionX = 0, float distortionY = 0)
+        // Sets the camera fields that the tests vary, then runs the library's own set-up in the
+        // order a caller does.
+        private static void Camera(int camHeight, double sAngle, double wAngle, double hAngle, double tilt = 0, float distortionX = 0, float distortionY = 0, int wideCenter = 0)
         {
             ZALDADEX.CamHeight = camHeight;
             ZALDADEX.SAngle = sAngle;
@@ -16,6 +17,7 @@ namespace ZALDADEX.Tests
             ZALDADEX.th = tilt;
             ZALDADEX.DistortionX = distortionX;
             ZALDADEX.DistortionY = distortionY;
+            ZALDADEX.WideCenter = wideCenter;
             ZALDADEX.CreateNewWork(ZALDADEX.ScreenWidth, ZALDADEX.ScreenHeight);
             ZALDADEX.CalcLocation();
             ZALDADEX.CalcAdjust();
@@ -33,18 +35,8 @@ namespace ZALDADEX.Tests
             Assert.Equal(-1, ZALDADEX.YLocation[ZALDADEX.ScreenHeight - 1]);
 
             // A centre drift that carries the upper rows past either edge of the table.
-            try
-            {
-                foreach (int wideCenter in new[] { 500, -500 })
-                {
-                    ZALDADEX.WideCenter = wideCenter;
-                    Assert.Null(Record.Exception(() => Camera(1000, 45, 60, 40)));
-                }
-            }
-            finally
-            {
-                ZALDADEX.WideCenter = 0;
-            }
+            Assert.Null(Record.Exception(() => Camera(1000, 45, 60, 40, wideCenter: 500)));
+            Assert.Null(Record.Exception(() => Camera(1000, 45, 60, 40, wideCenter: -500)));
         }
 
         [Fact]
