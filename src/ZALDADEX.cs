@@ -59,7 +59,7 @@ namespace ZALDADEX
             double d, e1, e2, e0;
             double sa, WillTop, wb, hu, hc, w0, f_han, _f0, ha;
             double MinHAngle = (HAngle / 2.0);
-            double DegreeH = (HAngle / 2.0) / (double)(ScreenHeight / 2);
+            double DegreeH = (HAngle / 2.0) / (ScreenHeight / 2);
             double w;
 
             //Center,Bottom location calculation
@@ -80,14 +80,14 @@ namespace ZALDADEX
             else
             {
                 WillTop = CamHeight * Math.Tan((90 - SAngle + (HAngle / 2.0)) * 2 * Math.PI / 360);
-                UpperLen = (int)Math.Sqrt((double)CamHeight * (double)CamHeight + WillTop * WillTop);
+                UpperLen = (int)Math.Sqrt((double)CamHeight * CamHeight + WillTop * WillTop);
             }
 
             //intilize l of WallWidth
             if (WAngle > 150)
                 TopScreenLen = 200000;
             else
-                TopScreenLen = (int)((double)UpperLen * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
+                TopScreenLen = (int)(UpperLen * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
 
             // The ground strip width at a slant range r is 2*r*tan(WAngle/2). Beyond 150 degrees a
             // fixed width is used instead.
@@ -95,7 +95,7 @@ namespace ZALDADEX
             if (WAngle > 150)
                 HScreenLen = 200000;
             else
-                HScreenLen = (int)((double)hc * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
+                HScreenLen = (int)(hc * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
 
             // wb is reused here as the slant range to the bottom edge; CenterLoc already holds the
             // centre distance.
@@ -103,29 +103,29 @@ namespace ZALDADEX
             if (WAngle > 150)
                 BScreenLen = 200000;
             else
-                BScreenLen = (int)((double)wb * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
+                BScreenLen = (int)(wb * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
             //調整終り
 
             w = 0;
             w = hu * Math.Tan((HAngle / 2.0 * 2.0) * Math.PI / 360.0);
             w0 = w;
-            _f0 = w / (double)(ScreenHeight / 2);
+            _f0 = w / (ScreenHeight / 2);
             bool Looked = false;
 
             d = 0;
-            d = (HAngle / (double)ScreenHeight) * 2.0 * Math.PI / 360.0;//pixel_kakudo
+            d = (HAngle / ScreenHeight) * 2.0 * Math.PI / 360.0;//pixel_kakudo
             e1 = Math.PI / 2.0 - SAngle * 2.0 * Math.PI / 360.0;	//declination (rad) 
             e2 = Math.Atan(w0 / hu);
             // The angle from vertical to the bottom-edge ray. Row 0 is the bottom of the image,
             // and each row adds d radians.
-            e0 = Math.Atan((double)BottomLoc / (double)CamHeight);
+            e0 = Math.Atan((double)BottomLoc / CamHeight);
             // The last row always holds the -1 sentinel; it is YLocMax when no row is past 50000 mm.
             YLocMax = ScreenHeight - 1;
             for (y = 0; y < ScreenHeight - 1; y++)
             {
-                _f0 = (double)hu * (Math.Tan((double)MinHAngle * 2.0 * Math.PI / 360.0) - Math.Tan((double)(MinHAngle - DegreeH) * 2.0 * Math.PI / 360.0));
+                _f0 = hu * (Math.Tan(MinHAngle * 2.0 * Math.PI / 360.0) - Math.Tan((MinHAngle - DegreeH) * 2.0 * Math.PI / 360.0));
                 MinHAngle -= DegreeH;
-                sa = (double)(e0 + (double)(y) * d);
+                sa = e0 + y * d;
                 // Ground distance for this row, ascending with y. The binary searches need this
                 // order.
                 f_han = CamHeight * Math.Tan(sa);
@@ -133,7 +133,7 @@ namespace ZALDADEX
                 {
                     f_han = 0;
                 }
-                YLocation[y] = (int)(-1);
+                YLocation[y] = -1;
                 if (f_han > 50000)
                 {
                     // Rows past 50000 mm are stored as -1. YLocMax records the first such row
@@ -148,7 +148,7 @@ namespace ZALDADEX
                 YLocation[y] = (int)(f_han);
                 // A -1 sentinel ends the table for the scan in FindPoint. The loop stops at
                 // ScreenHeight-1 so y+1 stays in range.
-                YLocation[y + 1] = (int)(-1);
+                YLocation[y + 1] = -1;
 
                 ha = Math.Sqrt((double)CamHeight * CamHeight + f_han * f_han);	//CalcFarthest of Y   Length from camera(mm)
 
@@ -176,7 +176,7 @@ namespace ZALDADEX
                     if (Math.Abs(AngleH * x) > 88.0)
                         WideLocation = MaxYLoc * 8;
                     else
-                        WideLocation = (int)((double)ha * Math.Tan((AngleH * x) * 2.0 * Math.PI / 360.0));
+                        WideLocation = (int)(ha * Math.Tan((AngleH * x) * 2.0 * Math.PI / 360.0));
 
                     XLocation[y, CalcX1] = ((int)WideLocation);
                     XLocation[y, CalcX2] = ((int)WideLocation * (-1));
@@ -236,8 +236,8 @@ namespace ZALDADEX
             Point p;
 
             kei = th * Math.PI / 180.0;
-            float RY = (float)DistortionY * 0.0001f;
-            float RX = (float)DistortionX * 0.0001f;
+            float RY = DistortionY * 0.0001f;
+            float RX = DistortionX * 0.0001f;
 
             for (Y = 0; Y < ScreenHeight; Y++)
             {
