@@ -106,13 +106,11 @@ namespace ZALDADEX
                 BScreenLen = (int)(wb * Math.Tan(((WAngle / 2.0) * 2.0) * Math.PI / 360) * 2.0);
             //調整終り
 
-            w = 0;
             w = hu * Math.Tan((HAngle / 2.0 * 2.0) * Math.PI / 360.0);
             w0 = w;
             _f0 = w / (ScreenHeight / 2);
             bool Looked = false;
 
-            d = 0;
             d = (HAngle / ScreenHeight) * 2.0 * Math.PI / 360.0;//pixel_kakudo
             e1 = Math.PI / 2.0 - SAngle * 2.0 * Math.PI / 360.0;	//declination (rad) 
             e2 = Math.Atan(w0 / hu);
@@ -133,7 +131,6 @@ namespace ZALDADEX
                 {
                     f_han = 0;
                 }
-                YLocation[y] = -1;
                 if (f_han > 50000)
                 {
                     // Rows past 50000 mm are stored as -1. YLocMax records the first such row
@@ -187,7 +184,7 @@ namespace ZALDADEX
         public static Point FindPoint(int y, int x)
         {
             int n, yy, BX, i;
-            Point[] get_p = new Point[1];
+            Point p;
 
 
             // Finds the first row farther than y; the -1 sentinel stops the scan.
@@ -201,10 +198,10 @@ namespace ZALDADEX
             // the bottom.
             BX = n + D_Diff[n, i].X - rOffset[n, i].X;
             yy = i + D_Diff[n, i].Y - rOffset[n, i].Y + HeightOffset;
-            get_p[0].X = BX - ScreenWidth / 2;
-            get_p[0].Y = ScreenHeight - yy;
+            p.X = BX - ScreenWidth / 2;
+            p.Y = ScreenHeight - yy;
 
-            return get_p[0];
+            return p;
         }
         public static int CalcOffsetX(int x, int y)
         {
@@ -263,19 +260,11 @@ namespace ZALDADEX
             int XOffset;
             float TargetYCenter;
             float TargetXCenter;
-            float d;
             int DY;
             int DX;
 
             XOffset = DistortionOffsetX;
             YOffset = DistortionOffsetY;
-
-            d = 1;
-            TargetYCenter = 1 * d;
-            TargetXCenter = 1 * d;
-
-            RY *= TargetYCenter;
-            RX *= TargetXCenter;
 
             for (Y = 0; Y < ScreenHeight; Y++)
             {
