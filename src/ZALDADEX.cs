@@ -131,7 +131,7 @@ namespace ZALDADEX
                 {
                     f_han = 0;
                 }
-                if (f_han > 50000)
+                if (f_han > MaxYLoc)
                 {
                     // Rows past 50000 mm are stored as -1. YLocMax records the first such row
                     // only.
@@ -153,7 +153,7 @@ namespace ZALDADEX
                 double WideLocation;
                 double AngleH, Offset;
                 AngleH = WAngle / ScreenWidth;
-                Offset = (240 + HeightOffset);
+                Offset = (ScreenHeight / 2 + HeightOffset);
                 int NParLine = (int)(y * WideCenter / Offset);
 
                 for (x = 0; x < ScreenWidth; x++)
