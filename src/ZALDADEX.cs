@@ -57,7 +57,7 @@ namespace ZALDADEX
         {
             int x, y;
             double d, e1, e2, e0;
-            double sa, WillTop, wb, hu, hc, w0, f_han, _f0, ha;
+            double sa, TopLoc, wb, hu, hc, w0, RowLoc, _f0, ha;
             double MinHAngle = (HAngle / 2.0);
             double DegreeH = (HAngle / 2.0) / (ScreenHeight / 2);
             double w;
@@ -79,8 +79,8 @@ namespace ZALDADEX
             }
             else
             {
-                WillTop = CamHeight * Math.Tan((90 - SAngle + (HAngle / 2.0)) * 2 * Math.PI / 360);
-                UpperLen = (int)Math.Sqrt((double)CamHeight * CamHeight + WillTop * WillTop);
+                TopLoc = CamHeight * Math.Tan((90 - SAngle + (HAngle / 2.0)) * 2 * Math.PI / 360);
+                UpperLen = (int)Math.Sqrt((double)CamHeight * CamHeight + TopLoc * TopLoc);
             }
 
             //intilize l of WallWidth
@@ -126,35 +126,35 @@ namespace ZALDADEX
                 sa = e0 + y * d;
                 // Ground distance for this row, ascending with y. The binary searches need this
                 // order.
-                f_han = CamHeight * Math.Tan(sa);
-                if (f_han < 0)
+                RowLoc = CamHeight * Math.Tan(sa);
+                if (RowLoc < 0)
                 {
-                    f_han = 0;
+                    RowLoc = 0;
                 }
-                if (f_han > MaxYLoc)
+                if (RowLoc > MaxYLoc)
                 {
                     // Rows past 50000 mm are stored as -1. YLocMax records the first such row
                     // only.
-                    f_han = -1;
+                    RowLoc = -1;
                     if (Looked != true)
                     {
                         Looked = true;
                         YLocMax = y;
                     }
                 }
-                YLocation[y] = (int)(f_han);
+                YLocation[y] = (int)(RowLoc);
                 // A -1 sentinel ends the table for the scan in FindPoint. The loop stops at
                 // ScreenHeight-1 so y+1 stays in range.
                 YLocation[y + 1] = -1;
 
-                ha = Math.Sqrt((double)CamHeight * CamHeight + f_han * f_han);	//CalcFarthest of Y   Length from camera(mm)
+                ha = Math.Sqrt((double)CamHeight * CamHeight + RowLoc * RowLoc);	//CalcFarthest of Y   Length from camera(mm)
 
                 int CalcX1, CalcX2;
                 double WideLocation;
                 double AngleH, Offset;
                 AngleH = WAngle / ScreenWidth;
                 Offset = (ScreenHeight / 2 + HeightOffset);
-                int NParLine = (int)(y * WideCenter / Offset);
+                int Drift = (int)(y * WideCenter / Offset);
 
                 for (x = 0; x < ScreenWidth; x++)
                 {
@@ -162,10 +162,10 @@ namespace ZALDADEX
                     // mirrors it downward with negated values, so each row ascends left to right.
                     // Both are shifted by the row-dependent centre drift and clamped into the
                     // table.
-                    CalcX1 = ScreenWidth + x + NParLine + WideOffset;
+                    CalcX1 = ScreenWidth + x + Drift + WideOffset;
                     if (CalcX1 >= ScreenWidth * 2) CalcX1 = (ScreenWidth * 2 - 1);
                     if (CalcX1 < 0) CalcX1 = 0;
-                    CalcX2 = ScreenWidth - x + NParLine + WideOffset - 1;
+                    CalcX2 = ScreenWidth - x + Drift + WideOffset - 1;
                     if (CalcX2 < 0) CalcX2 = 0;
                     if (CalcX2 >= ScreenWidth * 2) CalcX2 = (ScreenWidth * 2 - 1);
 
@@ -228,11 +228,11 @@ namespace ZALDADEX
         }
         public static void CalcAdjust()
         {
-            double kei;
+            double Roll;
             int X, Y, XX, YY, Mx, My;
             Point p;
 
-            kei = th * Math.PI / 180.0;
+            Roll = th * Math.PI / 180.0;
             float RY = DistortionY * 0.0001f;
             float RX = DistortionX * 0.0001f;
 
@@ -245,8 +245,8 @@ namespace ZALDADEX
 
                     // (Mx, My) is the point rotated by th. rOffset stores the rotated minus the
                     // unrotated position. For example, XX 100, YY 0 and th 90 give (-100, -100).
-                    Mx = (int)(XX * Math.Cos(kei) + YY * Math.Sin(kei));
-                    My = (int)(YY * Math.Cos(kei) - XX * Math.Sin(kei));
+                    Mx = (int)(XX * Math.Cos(Roll) + YY * Math.Sin(Roll));
+                    My = (int)(YY * Math.Cos(Roll) - XX * Math.Sin(Roll));
 
                     p.X = XX - Mx;
                     p.Y = YY - My;
